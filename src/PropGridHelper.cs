@@ -8,7 +8,7 @@ public static class PropGridHelper {
 	/// </summary>
 	public static void ShowToolStripButton(System.Windows.Forms.PropertyGrid grid, int pos, bool show) {
 		System.Windows.Forms.ToolStrip tStrip = GetToolStrip(grid);
-		if (tStrip != null && pos > 0 && pos < tStrip.Items.Count)
+		if (tStrip != null && pos >= 0 && pos < tStrip.Items.Count)
 			tStrip.Items[pos].Visible = show;
 	}
 

@@ -145,13 +145,13 @@ namespace TalriTia.PropGrid
       string str = GetNodeAttribute(node, "min");
       // A missing or unparsable attribute leaves the value at zero, because TryParse writes zero
       // on failure.
-      double.TryParse(PropGridItemDouble.AdjustDecimalSeparator(str), out min);
+      double.TryParse(PropGridItemDouble.AdjustDecimalSeparator(str ?? string.Empty), out min);
 
       str = GetNodeAttribute(node, "max");
-      double.TryParse(PropGridItemDouble.AdjustDecimalSeparator(str), out max);
+      double.TryParse(PropGridItemDouble.AdjustDecimalSeparator(str ?? string.Empty), out max);
 
       str = GetNodeAttribute(node, "val");
-      double.TryParse(PropGridItemDouble.AdjustDecimalSeparator(str), out val);
+      double.TryParse(PropGridItemDouble.AdjustDecimalSeparator(str ?? string.Empty), out val);
     }
     private static PROPTYPE GetType(IConverter converter, XmlNode node)
     {
@@ -208,8 +208,11 @@ namespace TalriTia.PropGrid
         }
       } else {
         // Values are looked up only among direct children of the values root by the layout
-        // element's name; if none matches, nodeval is null and the following calls on it fail.
+        // element's name; if none matches, the property fails to load.
         XmlNode nodeval = GetChildNode(values, property.Name);
+        if (nodeval == null) {
+          return false;
+        }
         uint pid = GetPropertyId(converter, nodeval);
         PROPTYPE type = GetType(converter, nodeval);
         if (PROPTYPE.PGPT_SINT64 == type) {
