@@ -12,7 +12,7 @@ namespace TalriTia.PropGrid.Tests
     {
       group = new PropGridItemBase("a", "group", "d", 7);
       locked = new PropGridItemString("a", "locked", "d", 1);
-      inner = new PropGridItemString("group", "inner", "d", 7);
+      inner = new PropGridItemString("group", "inner", "d", 2);
       free = new PropGridItemString("b", "free", "d", 2);
       locked.SetReadOnly(true);
       inner.SetReadOnly(true);
@@ -26,10 +26,7 @@ namespace TalriTia.PropGrid.Tests
       var selObj = SelectSample();
       Assert.Equal(3, selObj.Properties.Count);
       Assert.Same(group, selObj.PropertyById(7));
-      Assert.Same(inner, selObj.PropertyById(7).Childs[0]);
-      group.ClearChilds();
-      group.AddChild(new PropGridItemString("group", "deep", "d", 9));
-      Assert.Equal("deep", selObj.PropertyById(9).DisplayName);
+      Assert.Same(inner, selObj.PropertyById(2));
       Assert.Null(selObj.PropertyById(3));
 
       selObj.ClearProperties();

@@ -23,6 +23,7 @@ namespace TalriTia.PropGrid.Tests
       var selObj = Select(items);
       Assert.Equal("d [-5 : 5]", Row("s").PropertyDescriptor.Description);
       Assert.Equal("d [1 : 5]", Row("u").PropertyDescriptor.Description);
+      Assert.Equal("d [-5 : 5]", Row("f").PropertyDescriptor.Description);
 
       foreach (var item in items) {
         int changes = 0;

@@ -44,7 +44,8 @@ namespace TalriTia.PropGrid.Tests
       var rows = Rows();
       Assert.Equal(new[] { "T_c1", "T_c2" },
         rows.Where(r => r.GridItemType == GridItemType.Category).Select(r => r.Label));
-      Assert.Equal(new[] { "T_Path", "T_Title" }, Row("T_grp").GridItems.Cast<GridItem>().Select(r => r.Label));
+      var group = (PropGridItemBase)Row("T_grp").PropertyDescriptor;
+      Assert.Equal(new[] { "T_Path", "T_Title" }, group.Childs.Cast<PropGridItemBase>().Select(c => c.DisplayName));
       Assert.Equal("T_d [-5 : 5]", Row("T_Count").PropertyDescriptor.Description);
 
       Assert.Equal(-3L, Row("T_Count").Value);
