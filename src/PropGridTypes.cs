@@ -84,7 +84,8 @@ public class PropGridItemBase : System.ComponentModel.PropertyDescriptor, System
 	}
 
 	public void ClearChilds() {
-		m_Childs.Clear();
+		if (null != m_Childs)
+			m_Childs.Clear();
 	}
 
 	public void SetReadOnly(bool readOnly) {
@@ -342,12 +343,15 @@ class PropGridPropPrefixSIConverter : System.ComponentModel.DoubleConverter {
 	/// current culture. With no such character the whole string is parsed. If the string starts
 	/// with one, the result is 0. The prefix scales the number only when at least two characters
 	/// follow, e.g. "2 MHz" gives 2e6. Unknown letters leave the number as parsed.
+	/// An 'e' or 'E' after the number and before a digit or sign is its exponent, not the exa prefix.
 	/// </summary>
 	public static double ConvertFromSIPrefixed(string sValue) {
 		sValue = PropGridItemDouble.AdjustDecimalSeparator(sValue);
 		int pos = 0;
 		for (; pos < sValue.Length; pos++) {
 			if (sValue[pos] <= '9')
+				continue;
+			if (pos > 0 && ('e' == sValue[pos] || 'E' == sValue[pos]) && pos + 1 < sValue.Length && "+-0123456789".IndexOf(sValue[pos + 1]) >= 0)
 				continue;
 			break;
 		}
@@ -597,7 +601,7 @@ public class PropGridItemEnumEx : PropGridItemBase {
 		Enumerator = enumerator;
 		Exclusive = exclusive;
 
-		if (null != enumerator && null != enumerator.GetValue(0)) {
+		if (null != enumerator && enumerator.Length > 0 && null != enumerator.GetValue(0)) {
 			m_Value = enumerator.GetValue(0).ToString();
 			AddAttribute(new System.ComponentModel.TypeConverterAttribute(typeof(PropGridPropEnumExConverter)));
 		} else

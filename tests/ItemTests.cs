@@ -106,6 +106,7 @@ namespace TalriTia.PropGrid.Tests
       Assert.False(exclusive.SetSelectedItem(3));
       Assert.False(exclusive.SetSelectedItem(-1));
       Assert.Equal(1, exclusive.GetSelectedItem());
+      Assert.Equal("", new PropGridItemEnumEx("c", "z", "d", 3, new string[0], true).Value);
     }
 
     [Fact]
@@ -153,7 +154,9 @@ namespace TalriTia.PropGrid.Tests
       group.AddChild(new PropGridItemString("g", "a", "d", 3));
       group.AddChild(new PropGridItemString("g", "b", "d", 4));
       group.AddChild(null);
-      Select(group, new PropGridItemBase("c", "empty", "d", 2));
+      var empty = new PropGridItemBase("c", "empty", "d", 2);
+      empty.ClearChilds();
+      Select(group, empty);
       Assert.False(Row("empty").Expandable);
       Assert.Equal("...", Text(Row("g")));
       Assert.True(Row("g").Expandable);
