@@ -118,8 +118,9 @@ namespace TalriTia.PropGrid
     }
     private static string GetNodeAttribute(XmlNode node, string name)
     {
-      // A node without attributes, such as a text node, has a null Attributes collection, so this
-      // loop throws for it.
+      // A node without attributes, such as a comment or text node, has a null Attributes
+      // collection and gives null here.
+      if (node.Attributes != null)
       foreach (XmlAttribute attr in node.Attributes) {
         if(attr.Name == name) {
           return attr.Value;
@@ -273,7 +274,9 @@ namespace TalriTia.PropGrid
     private static PropGridItemBase CreateFilePath(XmlNode propValue, string category, string name, string desc, uint pid)
     {
       string filter = GetNodeAttribute(propValue, "filter");
-      return new PropGridItemFilePath(category, name, desc, pid, null, filter, null);
+      PropGridItemBase selObj = new PropGridItemFilePath(category, name, desc, pid, null, filter, null);
+      selObj.SetValue(GetNodeAttribute(propValue, "val") ?? string.Empty);
+      return selObj;
     }
     private static PropGridItemBase CreateString(XmlNode propValue, string category, string name, string desc, uint pid)
     {

@@ -28,7 +28,7 @@ namespace TalriTia.PropGrid.Tests
       "<Count type='PGPT_SINT64' min='-5' max='5' val='-3'/>" +
       "<Size type='pgpt_uint64' min='0' max='100' val='42'/>" +
       "<Gain type='PGPT_DOUBLE' min='0' max='2' val='1.5'/>" +
-      "<Path type='PGPT_FILEPATH' filter='Text|*.txt'/>" +
+      "<Path type='PGPT_FILEPATH' filter='Text|*.txt' val='/tmp/a.txt'/>" +
       "<Title type='PGPT_STRING' val='hello'/>" +
       "<Freq type='PGPT_PREFSI' min='0' max='1e9' val='2500000' unit='Hz'/>" +
       "<Mode type='PGPT_ENUMEX' enum='Low|Mid|High' val='2'/>";
@@ -52,6 +52,7 @@ namespace TalriTia.PropGrid.Tests
       Assert.Equal(42UL, Row("T_Size").Value);
       Assert.Equal(1.5, Row("T_Gain").Value);
       Assert.Equal("Text|*.txt", ((PropGridItemFilePath)Row("T_Path").PropertyDescriptor).Filter);
+      Assert.Equal("/tmp/a.txt", Row("T_Path").Value);
       Assert.Equal("hello", Row("T_Title").Value);
       Assert.Equal("2.5 MHz", Text(Row("T_Freq")));
       Assert.Equal("High", Row("T_Mode").Value);
@@ -73,6 +74,7 @@ namespace TalriTia.PropGrid.Tests
       Assert.False(Fill(layout, "<Count type='PGPT_BOOL'/>"));
       Assert.False(Fill(layout, ""));
       Assert.False(Fill(layout, Values, "NOPE"));
+      Assert.False(Fill("<CATEGORY name='c'><!-- note --><Count name='n'/></CATEGORY>", Values));
     }
 
     [Fact]
