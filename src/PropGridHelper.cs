@@ -46,13 +46,13 @@ public static class PropGridHelper {
 	/// </summary>
 	public static bool MoveSplitter(System.Windows.Forms.PropertyGrid propGrid, int x) {
 		try {
-			object upGrid = typeof(System.Windows.Forms.PropertyGrid).InvokeMember("gridView",
+			object gridView = typeof(System.Windows.Forms.PropertyGrid).InvokeMember("gridView",
 				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.GetField,
 				null, propGrid, null);
 
-			upGrid.GetType().InvokeMember("MoveSplitterTo",
+			gridView.GetType().InvokeMember("MoveSplitterTo",
 				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.InvokeMethod,
-				null, upGrid, new object[] { x });
+				null, gridView, new object[] { x });
 
 		} catch (System.Exception) {
 			return false;
@@ -69,13 +69,12 @@ public static class PropGridHelper {
 	public static bool ResizeHelp(System.Windows.Forms.PropertyGrid propGrid, int nNumLines) {
 		try {
 			System.Reflection.PropertyInfo sizeProperty = propGrid.GetType().GetProperty("Controls");
-			System.Windows.Forms.Control.ControlCollection ctrlrols =
+			System.Windows.Forms.Control.ControlCollection controls =
 				(System.Windows.Forms.Control.ControlCollection)sizeProperty.GetValue(propGrid, null);
 
-			foreach (System.Windows.Forms.Control c in ctrlrols) {
+			foreach (System.Windows.Forms.Control c in controls) {
 				System.Type t = c.GetType();
-				string type = t.Name;
-				if ("DocComment" != type)
+				if ("DocComment" != t.Name)
 					continue;
 
 				sizeProperty = t.GetProperty("Lines");
