@@ -362,7 +362,7 @@ class PropGridPropPrefixSIConverter : System.ComponentModel.DoubleConverter {
 			return 0.0;
 
 		double dRet = System.Convert.ToDouble(sValue.Remove(pos));
-		sValue = sValue.Remove(0, pos).TrimStart(new char[] { });
+		sValue = sValue.Remove(0, pos).TrimStart();
 		if (sValue.Length > 1) {
 			switch (sValue[0]) {
 				case 'T':
@@ -445,7 +445,7 @@ class PropGridPropPrefixSIConverter : System.ComponentModel.DoubleConverter {
 	/// V". The sign is handled separately so negative values get the same prefix as their
 	/// magnitude.
 	/// </summary>
-	public static string ConvertToSIPrefixed(double dValue, string prefixName) {
+	public static string ConvertToSIPrefixed(double dValue, string unitName) {
 		string sNeg = string.Empty;
 		string sPrefix = string.Empty;
 		double r = dValue;
@@ -457,7 +457,7 @@ class PropGridPropPrefixSIConverter : System.ComponentModel.DoubleConverter {
 		if (dValue < 1.0) {
 			//If it's zero, we're all done.
 			if (0 == dValue) {
-				return sNeg + "0 " + prefixName;
+				return sNeg + "0 " + unitName;
 			}
 
 			//Alternatively, if it's less than one, it will have to be y, z, a, f, p, n, u, or m.
@@ -563,8 +563,7 @@ class PropGridPropPrefixSIConverter : System.ComponentModel.DoubleConverter {
 
 		// The number is written with Convert.ToString, so it uses the current culture's decimal
 		// mark, which AdjustDecimalSeparator accepts on the way back in.
-		string sValue = sNeg + System.Convert.ToString(r) + " " + sPrefix + prefixName;
-		return sValue;
+		return sNeg + System.Convert.ToString(r) + " " + sPrefix + unitName;
 	}
 }
 
