@@ -30,7 +30,7 @@ namespace TalriTia.PropGrid
       /// <summary>
       /// Get property ID from its representing string.
       /// </summary>
-      /// <param name="pid">Property ID string count</param>
+      /// <param name="pid">Property ID string</param>
       /// <returns>Numerical property ID</returns>
       uint ToPropId(string pid);
     }
@@ -160,8 +160,7 @@ namespace TalriTia.PropGrid
         string s = GetNodeAttribute(node, "type");
         // The type attribute is matched case-insensitively against the enum names, so
         // "pgpt_double" and "PGPT_DOUBLE" both work; numeric text such as "3" also parses.
-        PROPTYPE type = (PROPTYPE)Enum.Parse(typeof(PROPTYPE), s, true);
-        return type;
+        return (PROPTYPE)Enum.Parse(typeof(PROPTYPE), s, true);
       } catch(Exception) {
         // A missing attribute or an unknown name ends up here, which makes the property fail to
         // load.
@@ -183,7 +182,7 @@ namespace TalriTia.PropGrid
       foreach (XmlNode prop in category.ChildNodes) {
         if (false == PropGridAddProp(selObj, converter, prop, name, null, nodeValues)) {
           return false;
-        };
+        }
       }
       return true;
     }
@@ -227,7 +226,7 @@ namespace TalriTia.PropGrid
         } else if (PROPTYPE.PGPT_STRING == type) {
           item = CreateString(nodeval, category, name, desc, pid);
         } else if (PROPTYPE.PGPT_PREFSI == type) {
-          item = CreatePefixSI(nodeval, category, name, desc, pid);
+          item = CreatePrefixSI(nodeval, category, name, desc, pid);
         } else if (PROPTYPE.PGPT_ENUMEX == type) {
           item = CreateEnumEx(nodeval, category, name, desc, pid);
         } else  {
@@ -248,49 +247,49 @@ namespace TalriTia.PropGrid
       long min = 0; long.TryParse(GetNodeAttribute(propValue, "min"), out min);
       long max = 0; long.TryParse(GetNodeAttribute(propValue, "max"), out max);
       long val = 0; long.TryParse(GetNodeAttribute(propValue, "val"), out val);
-      PropGridItemBase selObj = new PropGridItemSInt64(category, name, desc, pid, min, max);
+      PropGridItemBase item = new PropGridItemSInt64(category, name, desc, pid, min, max);
       // The value passes through the item's SetValue, so a value outside min and max may be
       // dropped.
-      selObj.SetValue(val);
-      return selObj;
+      item.SetValue(val);
+      return item;
     }
     private static PropGridItemBase CreateUInt64(XmlNode propValue, string category, string name, string desc, uint pid)
     {
       ulong min = 0; ulong.TryParse(GetNodeAttribute(propValue, "min"), out min);
       ulong max = 0; ulong.TryParse(GetNodeAttribute(propValue, "max"), out max);
       ulong val = 0; ulong.TryParse(GetNodeAttribute(propValue, "val"), out val);
-      PropGridItemBase selObj = new PropGridItemUInt64(category, name, desc, pid, min, max);
-      selObj.SetValue(val);
-      return selObj;
+      PropGridItemBase item = new PropGridItemUInt64(category, name, desc, pid, min, max);
+      item.SetValue(val);
+      return item;
     }
     private static PropGridItemBase CreateDouble(XmlNode propValue, string category, string name, string desc, uint pid)
     {
       double min = 0; double max = 0; double val = 0;
       GetMinMaxVal(propValue, ref min, ref max, ref val);
-      PropGridItemBase selObj = new PropGridItemDouble(category, name, desc, pid, min, max);
-      selObj.SetValue(val);
-      return selObj;
+      PropGridItemBase item = new PropGridItemDouble(category, name, desc, pid, min, max);
+      item.SetValue(val);
+      return item;
     }
     private static PropGridItemBase CreateFilePath(XmlNode propValue, string category, string name, string desc, uint pid)
     {
       string filter = GetNodeAttribute(propValue, "filter");
-      PropGridItemBase selObj = new PropGridItemFilePath(category, name, desc, pid, null, filter, null);
-      selObj.SetValue(GetNodeAttribute(propValue, "val") ?? string.Empty);
-      return selObj;
+      PropGridItemBase item = new PropGridItemFilePath(category, name, desc, pid, null, filter, null);
+      item.SetValue(GetNodeAttribute(propValue, "val") ?? string.Empty);
+      return item;
     }
     private static PropGridItemBase CreateString(XmlNode propValue, string category, string name, string desc, uint pid)
     {
-      PropGridItemBase selObj = new PropGridItemString(category, name, desc, pid);
-      selObj.SetValue(GetNodeAttribute(propValue, "val"));
-      return selObj;
+      PropGridItemBase item = new PropGridItemString(category, name, desc, pid);
+      item.SetValue(GetNodeAttribute(propValue, "val"));
+      return item;
     }
-    private static PropGridItemBase CreatePefixSI(XmlNode propValue, string category, string name, string desc, uint pid)
+    private static PropGridItemBase CreatePrefixSI(XmlNode propValue, string category, string name, string desc, uint pid)
     {
       double min = 0; double max = 0; double val = 0;
       GetMinMaxVal(propValue, ref min, ref max, ref val);
-      PropGridItemBase selObj = new PropGridItemPrefixSI(category, name, desc, pid, min, max, GetNodeAttribute(propValue, "unit"));
-      selObj.SetValue(val);
-      return selObj;
+      PropGridItemBase item = new PropGridItemPrefixSI(category, name, desc, pid, min, max, GetNodeAttribute(propValue, "unit"));
+      item.SetValue(val);
+      return item;
     }
     private static PropGridItemBase CreateEnumEx(XmlNode propValue, string category, string name, string desc, uint pid)
     {
@@ -301,12 +300,12 @@ namespace TalriTia.PropGrid
         return null;
       }
       // Choices are separated by '|', so "Low|Mid|High" gives three entries.
-      PropGridItemEnumEx selObj = new PropGridItemEnumEx(category, name, desc, pid, enums.Split('|'), true);
+      PropGridItemEnumEx item = new PropGridItemEnumEx(category, name, desc, pid, enums.Split('|'), true);
       int val = 0; int.TryParse(GetNodeAttribute(propValue, "val"), out val);
       // The stored value is an index into the choices, with zero (the first choice) when the
       // attribute is missing or unparsable.
-      selObj.SetSelectedItem(val);
-      return selObj;
+      item.SetSelectedItem(val);
+      return item;
     }
   }
 }
